@@ -1,0 +1,63 @@
+#region Using Directives
+
+using System.IO;
+using GalvoTia.Utilities.Configuration;
+
+#endregion
+namespace GalvoTia.InfoTool.Collecters
+{
+    /// <summary>
+    /// Copies the ".log" files from the connector bin folder into "RedemptionLogs".
+    /// </summary>
+    internal class RedemptionLogsCollector : DirectoryCollector
+    {
+        #region Members
+
+
+
+        #endregion
+
+        #region Constructor
+        public RedemptionLogsCollector()
+        {
+
+        }
+        #endregion
+        #region Properties
+        #region Internal
+
+        internal override bool CanCollect
+        {
+            get
+            {
+                return true;
+            }
+        }
+        internal override string Title
+        {
+            get
+            {
+                return "Redemption Logs";
+            }
+        }
+        #endregion
+        #endregion
+
+
+        #region Methods
+        #region Internal
+
+        internal override void Collect()
+        {
+            string configSourcePath = CurrentLocalMachineSettings.Instance.LocalMachineSettings.BinPath;
+            string configTargetPath = Path.Combine(TargetDirectory.ToString(), "RedemptionLogs");
+
+            // Shares its source folder with the config and installer log collectors, each
+            // filtering on a different extension.
+            Collect(configSourcePath, configTargetPath, ".log");
+        }
+
+        #endregion
+        #endregion
+    }
+}
