@@ -6,3 +6,4 @@ dotnet build GalvoTia.slnx
 export PATH="$PWD/stubs/bin:$PATH"
 cd build
 nunit-console -nologo -noshadow GalvoTiaTests.dll
+nunit-console -nologo -noshadow WSATests.dll -run:GalvoTia.WSA.WSATests.WSAUtilsTests

@@ -42,7 +42,7 @@ namespace GalvoTia.WSA
         /// <summary>
         /// cache open date, used to decide which information should be returned when getting meetings.
         /// </summary>
-        private DateTime _syncDate = DateTime.Now.Add(new TimeSpan(CurrentUserSettings.Instance.CurrentUserSettingsData.ConnectorCacheDays, 0, 0));
+        private DateTime _syncDate = DateTime.Now.Add(TimeSpan.FromDays(CurrentUserSettings.Instance.CurrentUserSettingsData.ConnectorCacheDays));
 
         /// <summary>
         /// Bookmark
@@ -392,7 +392,7 @@ namespace GalvoTia.WSA
 
                             // Stores the window as whole days from now, truncated toward zero; a
                             // firsttime 30.5 days in the past gives -30, and the initial _syncDate
-                            // adds that many hours back to Now.
+                            // adds that many days back to Now.
                             int connectorCacheDaysInt = (serverLocalTime - DateTime.Now).Days;
                             CurrentUserSettings.Instance.CurrentUserSettingsData.ConnectorCacheDays = connectorCacheDaysInt;
                         }
@@ -673,7 +673,7 @@ namespace GalvoTia.WSA
                         ret = true;
                     }
                     // The result is cached in the registry on every read, whether true or false.
-                    RegistryManager.Instance.SetValue(RegistryManager.eCategory.CURRENT_USER, "Software\\GalvoTia\\",
+                    RegistryManager.Instance.SetValue(RegistryManager.eCategory.CurrentUser, "Software\\GalvoTia\\",
                         "is_sharing_enabled", ret);
                     return ret;
                 }
@@ -717,7 +717,7 @@ namespace GalvoTia.WSA
                         // A missing or empty URL leaves the last stored registry value untouched.
                         if ((ret != null) && (!ret.Equals(String.Empty)))
                         {
-                            RegistryManager.Instance.SetValue(RegistryManager.eCategory.CURRENT_USER, "Software\\GalvoTia\\",
+                            RegistryManager.Instance.SetValue(RegistryManager.eCategory.CurrentUser, "Software\\GalvoTia\\",
                                 "my_link_url", ret);
                         }
                     }

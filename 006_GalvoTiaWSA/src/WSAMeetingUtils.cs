@@ -271,13 +271,10 @@ namespace GalvoTia.WSA
 					GetAttendeesInfoAndCalendarId(attendees, meetTimesColl, confTS, out orgr, out atts, currentUserEmails, out optAtts, out calendarId);
 					// create the actuial meeting object
 					m = new ServerMeeting(meetingId, orgr);
-					// These assignments run before m.Status is set further down. The Confirmed
-					// check below therefore reads the meeting's initial status, not the server
-					// status.
 					m.Creation = creationTime;
 					if (confTS != null)
 						m.ConfirmedTimeSlot = confTS;
-					else if (m.Status == eMeetingStatus.Confirmed)
+					else if (status == eMeetingStatus.Confirmed)
 						// just for debugging
 						Logger.LogError(_className, "Meeting is confirmed with illegal confirm parameters"); 
 					foreach (MeetingContact attendee in atts) 

@@ -586,7 +586,8 @@ namespace GalvoTia.WSA
 		{
 			Required,
 			Optional,
-			NotAttendee
+			NotAttendee,
+			Organizer
 		}
 
 		/// <summary>
