@@ -10,6 +10,7 @@ export PATH="$PWD/stubs/bin:$PATH"
 stubs/server/make_cert.sh >/dev/null
 python3 stubs/server/server.py 8443 & server=$!
 trap 'kill $server' EXIT
+sleep 1; kill -0 $server
 csharp -e 'using (var k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\GalvoTia\")) { k.SetValue("tb_server_url", "http://localhost:8443"); k.SetValue("ufb_server_url", "http://localhost:8443"); }'
 csharp -e 'using (var k = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\GalvoTia\")) { k.SetValue("server_user_name", "test@sample.example"); k.SetValue("server_password", "test"); }'
 
