@@ -5,6 +5,7 @@ using System.Collections;
 using System.Reflection;
 using GalvoTia.InfoTool.Collecters;
 using GalvoTia.Utilities.Logger;
+using Logger = GalvoTia.Utilities.Logger;
 
 #endregion
 

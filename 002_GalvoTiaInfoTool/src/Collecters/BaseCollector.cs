@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using GalvoTia.Utilities.Logger;
+using Logger = GalvoTia.Utilities.Logger;
 
 #endregion
 

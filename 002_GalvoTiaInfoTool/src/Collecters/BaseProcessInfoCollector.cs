@@ -219,8 +219,7 @@ namespace GalvoTia.InfoTool.Collecters
                 }
                 try
                 {
-                    // This writes the collection's type name, not the thread count.
-                    WriteLine("Threads: " + process.Threads);
+                    WriteLine("Threads: " + process.Threads.Count);
                 }
                 catch
                 {

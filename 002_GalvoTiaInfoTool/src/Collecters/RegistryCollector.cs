@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using Microsoft.Win32;
 using GalvoTia.Utilities.Logger;
+using Logger = GalvoTia.Utilities.Logger;
 
 #endregion
 
