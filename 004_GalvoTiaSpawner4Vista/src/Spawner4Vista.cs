@@ -131,7 +131,7 @@ namespace GalvoTia.Spawner4Vista
         {
             try
             {
-                Logger.Initialize("Spawner4Vista", 0);
+                Logger.Initialize("Spawner4Vista", eLogLevel.LEVEL_All);
                 if (args.Length < 2)
                 {
                     Logger.LogError(_className, "Command line argument is less than 2! Stopping process..");
@@ -161,12 +161,10 @@ namespace GalvoTia.Spawner4Vista
                 }
 
                 InitializeRestartManager(_processToRestart);
+                _startTime = DateTime.Now;
                 // A due time of zero runs the first check at once, then every interval
                 // milliseconds; the timer keeps firing until the process exits.
                 _timer = new Timer(OnTimerEvent, null, 00, _interval);
-                // The start time is set after the timer is created, so the first tick can read it
-                // before it is assigned.
-                _startTime = DateTime.Now;
                 // This loop only keeps the process alive; it exits within about a second after a
                 // tick clears the flag.
                 while (_running)

@@ -41,11 +41,9 @@ namespace GalvoTia.Spawner4XP
                         _maxTime2Wait = int.Parse(args[3]);
                 }
 
-                // The first tick fires immediately, before _startTime is set on the next line, so
-                // that tick compares against DateTime.MinValue and the elapsed time is huge: a
-                // still-running old process would be killed at once.
-                _timer = new System.Threading.Timer(OnTimerEvent, null, 0, _interval);
+                // The first tick fires immediately, so _startTime is set before the timer.
                 _startTime = DateTime.Now;
+                _timer = new System.Threading.Timer(OnTimerEvent, null, 0, _interval);
                 // Main only polls this flag; the process exits once a tick has started the new
                 // executable.
                 while (_running)
