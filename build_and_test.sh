@@ -8,7 +8,7 @@ dotnet build GalvoTia.slnx
 export PATH="$PWD/stubs/bin:$PATH"
 
 stubs/server/make_cert.sh >/dev/null
-python3 stubs/server/server.py 8443 & server=$!
+python3 stubs/server/server.py 8443 2>build/server.log & server=$!
 trap 'kill $server' EXIT
 sleep 1; kill -0 $server
 csharp -e 'using (var k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\GalvoTia\")) { k.SetValue("tb_server_url", "http://localhost:8443"); k.SetValue("ufb_server_url", "http://localhost:8443"); }'

@@ -91,6 +91,20 @@ namespace GalvoTia.Tests
         }
 
         /// <summary>
+        /// A logs folder that can't be made (here a file) leaves the log unwritten, not the job.
+        /// </summary>
+        [Test]
+        public void Spawner4XPStartsProgramWhenLogCannotBeWritten()
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(SETTINGS_KEY))
+                key.SetValue("logs_directory", _script);
+
+            ProgramRunner.Run("Spawner4XP.exe", "\"" + _script + "\" " + EndedPid());
+
+            Assert.IsTrue(File.Exists(_marker));
+        }
+
+        /// <summary>
         /// With a max wait of 0 the first tick kills the live process; a later tick starts the program.
         /// </summary>
         [Test]
