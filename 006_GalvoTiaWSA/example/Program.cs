@@ -67,7 +67,7 @@ namespace GalvoTia.WSA.Example
                 Console.WriteLine("  confirmed for " + ((TimeSlot) meeting.ConfirmedTimeSlot).Start.ToString(TIME_FORMAT));
             }
             Console.Write("  times:");
-            foreach (MeetingTimeSlot slot in meeting.Organizer.MeetingTimeSlotsCollection)
+            foreach (TimeSlot slot in meeting.TimeSlots)
             {
                 Console.Write(" " + slot.Start.ToString(TIME_FORMAT) + ";");
             }

@@ -295,6 +295,9 @@ namespace GalvoTia.WSA
 					m.Status = status;
 					m.Title = title;
 					m.FullyQualifiedLink = link;
+					if (meetTimesColl != null)
+						foreach (TimeSlot time in meetTimesColl)
+							m.TimeSlots.Add(time);
 					// An empty calendar id, meaning no attendee matched the current user, falls
 					// back to the literal "default".
 					if (calendarId.Equals(string.Empty))

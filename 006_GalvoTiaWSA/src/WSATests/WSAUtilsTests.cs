@@ -56,6 +56,8 @@ namespace GalvoTia.WSA.WSATests
             Assert.AreEqual(3, meeting.ChangeCount);
             Assert.AreEqual(new UTCDateTime(2010, 2, 20, 10, 0, 0, 0), meeting.Creation);
             Assert.AreEqual(new TimeSlot(new UTCDateTime(2010, 3, 4, 15, 0, 0, 0), TimeSpan.FromMinutes(60)), meeting.ConfirmedTimeSlot);
+            Assert.AreEqual(new TimeSlot[] { new TimeSlot(new UTCDateTime(2010, 3, 4, 15, 0, 0, 0), TimeSpan.FromMinutes(60)),
+                                             new TimeSlot(new UTCDateTime(2010, 3, 5, 15, 0, 0, 0), TimeSpan.FromMinutes(60)) }, meeting.TimeSlots);
             // The current user's attendee entry gives the calendar id.
             Assert.AreEqual("cal-bob", meeting.CalendarId);
             Assert.AreEqual("Room 1", meeting.Location.Name);
@@ -73,6 +75,8 @@ namespace GalvoTia.WSA.WSATests
             Assert.AreEqual("Ann", ann.Name);
             // A time the attendee gave no status for stays Unknown.
             Assert.AreEqual(new eMeetingTimeSlotStatus[] { eMeetingTimeSlotStatus.Tentative, eMeetingTimeSlotStatus.Unknown }, Statuses(ann));
+            // Bob's and Ann's first slots have the same time but not the same status.
+            Assert.AreNotEqual(First(bob.MeetingTimeSlotsCollection), First(ann.MeetingTimeSlotsCollection));
         }
 
         [Test]

@@ -5,8 +5,8 @@ using GalvoTia.Utilities.Other;
 namespace GalvoTia.BasicElements.Items
 {
     /// <summary>
-    /// A start time and a duration. Two time slots are equal when both are equal, whatever their
-    /// kind, so a newly built slot finds its match in a collection.
+    /// A start time and a duration. Two time slots are equal when both are equal, so a newly built
+    /// slot finds its match in a collection; two meeting time slots also need the same status.
     /// </summary>
     public class TimeSlot : ITimeSlot
     {
@@ -42,6 +42,17 @@ namespace GalvoTia.BasicElements.Items
         }
 
         public eMeetingTimeSlotStatus Status { get; set; }
+
+        public override bool Equals(object obj)
+        {
+            MeetingTimeSlot other = obj as MeetingTimeSlot;
+            return base.Equals(obj) && (other == null || Status == other.Status);
+        }
+
+        public override int GetHashCode()
+        {
+            return base.GetHashCode();
+        }
 
         /// <summary>
         /// The server's status letter as a status: "v" Available, "p" Tentative, "x" Busy, anything
