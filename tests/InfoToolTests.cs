@@ -90,7 +90,7 @@ namespace GalvoTia.Tests
 
         private void RunInfoTool(string arguments)
         {
-            ProcessStartInfo info = new ProcessStartInfo("xvfb-run", "-a mono \"" + Path.Combine(ProgramRunner.BuildDirectory, "InfoTool.exe") + "\" " + arguments);
+            ProcessStartInfo info = new ProcessStartInfo("xvfb-run", "-a -s -noreset mono \"" + Path.Combine(ProgramRunner.BuildDirectory, "InfoTool.exe") + "\" " + arguments);
             info.UseShellExecute = false;
             info.EnvironmentVariables["TEMP"] = _work;
             using (Process process = Process.Start(info))

@@ -38,7 +38,10 @@ namespace GalvoTia.Tests
             Process process = Process.Start(program, "60");
             try
             {
-                Assert.AreEqual("1", Kill(name + " " + _resultFile));
+                // The kill is asynchronous: under Mono a killed process its parent has not reaped yet
+                // still counts as running when the program looks again, so it may answer -3.
+                string result = Kill(name + " " + _resultFile);
+                Assert.IsTrue(result == "1" || result == "-3", result);
                 Assert.IsTrue(process.WaitForExit(5000));
             }
             finally
