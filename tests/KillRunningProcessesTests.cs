@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using NUnit.Framework;
 
 namespace GalvoTia.Tests
@@ -28,25 +29,28 @@ namespace GalvoTia.Tests
             return File.ReadAllText(_resultFile).Trim();
         }
 
+        /// <summary>
+        /// The process is a copy of sleep under a name no other process has. Its parent reaps it only
+        /// 2 s after it started, so until then the killed process still counts as running, as one
+        /// still terminating does.
+        /// </summary>
         [Test]
         public void KillsRunningProcess()
         {
-            // A copy of sleep under a name no other process has.
             string name = "krp" + Process.GetCurrentProcess().Id;
             string program = Path.Combine(Path.GetTempPath(), name);
             File.Copy("/bin/sleep", program, true);
-            Process process = Process.Start(program, "60");
+            Process parent = Process.Start("python3", "-c \"import subprocess, sys, time; p = subprocess.Popen([sys.argv[1], '60']); time.sleep(2); p.wait()\" " + program);
             try
             {
-                // The kill is asynchronous: under Mono a killed process its parent has not reaped yet
-                // still counts as running when the program looks again, so it may answer -3.
-                string result = Kill(name + " " + _resultFile);
-                Assert.IsTrue(result == "1" || result == "-3", result);
-                Assert.IsTrue(process.WaitForExit(5000));
+                for (int i = 0; i < 500 && Process.GetProcessesByName(name).Length == 0; i++)
+                    Thread.Sleep(10);
+                Assert.AreEqual("1", Kill(name + " " + _resultFile));
+                Assert.IsTrue(parent.WaitForExit(5000));
             }
             finally
             {
-                if (!process.HasExited)
+                foreach (Process process in Process.GetProcessesByName(name))
                     process.Kill();
                 File.Delete(program);
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 
 namespace KillRunningProcesses
 {
@@ -35,8 +36,15 @@ namespace KillRunningProcesses
 					return;
 				}
 
+				// Kill only starts the termination, so each process is given up to 5 seconds to end
+				// before the name is looked up again. HasExited is polled, since under Mono
+				// WaitForExit returns at once for a process that is not this one's child.
 				foreach (Process aProcess in processes)
+				{
 					aProcess.Kill();
+					for (int i = 0; i < 50 && !aProcess.HasExited; i++)
+						Thread.Sleep(100);
+				}
 
 				// Process objects from the first lookup are not re-queried, so the check looks up
 				// the name again.
