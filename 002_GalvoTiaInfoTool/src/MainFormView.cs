@@ -357,15 +357,22 @@ namespace GalvoTia.InfoTool
         }
 
         /// <summary>
-        /// Invoked from the worker thread, so this changes the progress bar off the UI thread;
-        /// errors here are logged and swallowed.
+        /// Invoked from the worker thread, so the tick is marshalled back to the UI thread before
+        /// it changes the progress bar; errors here are logged and swallowed.
         /// </summary>
         private void OnProgressBarTick()
         {
             try
             {
                 Logger.LogInfo(_className, "MainFormView.OnProgressBarTick.");
-                _progressBar.Value++;
+                if (InvokeRequired)
+                {
+                    BeginInvoke(new VoidMethod(OnProgressBarTick));
+                }
+                else
+                {
+                    _progressBar.Value++;
+                }
             }
             catch (Exception exc)
             {

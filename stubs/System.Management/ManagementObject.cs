@@ -7,7 +7,7 @@ namespace System.Management
     /// <summary>
     /// A logical disk named by a path such as win32_logicaldisk.deviceid='C:'.
     /// </summary>
-    public class ManagementObject
+    public class ManagementObject : IDisposable
     {
         private string _path;
         private DriveInfo _driveInfo;
@@ -44,6 +44,13 @@ namespace System.Management
                         return null;
                 }
             }
+        }
+
+        /// <summary>
+        /// Holds nothing to release.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 }

@@ -1,5 +1,6 @@
 #region Using Directives
 
+using System;
 using System.IO;
 
 #endregion
@@ -45,9 +46,9 @@ namespace GalvoTia.InfoTool.Collecters
         #region Internal
         internal override void Collect()
         {
-            // Fixed 32-bit Framework path on drive C; the Framework64 folder and Windows on
-            // another drive are not covered. A missing folder throws here.
-            string[] directories = Directory.GetDirectories(@"C:\WINDOWS\Microsoft.NET\Framework");
+            // The 32-bit Framework folder of the Windows folder; the Framework64 folder is not
+            // covered. A missing folder throws here.
+            string[] directories = Directory.GetDirectories(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), @"Microsoft.NET\Framework"));
             string configSourcePath;
             string configTargetPath;
 

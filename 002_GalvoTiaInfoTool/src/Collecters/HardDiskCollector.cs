@@ -57,6 +57,7 @@ namespace GalvoTia.InfoTool.Collecters
             
             WriteLine("Logical Disk '" + partialDriveName + "' Size = " + logicalDisk["Size"] + " bytes");
             WriteLine("Logical Disk '" + partialDriveName + "' FreeSpace = " + logicalDisk["FreeSpace"] + " bytes");
+            logicalDisk.Dispose();
         }
 
         #endregion

@@ -80,7 +80,9 @@ namespace GalvoTia.InfoTool.Collecters
                         WriteLine("Value: " + value);               
                         WriteLine("Value Type: " + ((value != null) ? value.GetType().ToString() : "<NULL>"));
                     }
+                    addinRegistryPath.Close();
                 }
+                addinsPath.Close();
             }
         }
         #endregion

@@ -86,10 +86,11 @@ namespace GalvoTia.InfoTool.Collecters
             // Go over sub keys
             foreach(string subKeyName in registryKey.GetSubKeyNames())
             {
-                // Depth-first recursion through the whole subtree; each opened key stays
-                // undisposed.
+                // Depth-first recursion through the whole subtree; each opened key is closed once
+                // its subkeys are done.
                 Collect(HKEYString, Path.Combine(registryKeyPath, subKeyName));
             }
+            registryKey.Close();
         }
         #endregion
         #endregion
