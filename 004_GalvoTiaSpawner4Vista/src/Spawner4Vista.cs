@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
+using System.Text;
 using System.Threading;
 using GalvoTia.Utilities.Logger;
 using GalvoTia.Utilities.Other;
@@ -19,7 +20,7 @@ namespace GalvoTia.Spawner4Vista
 
         private delegate void RM_WRITE_STATUS_CALLBACK(uint nPercentComplete);
         [DllImport("rstrtmgr.dll", CharSet = CharSet.Auto)]
-        static extern int RmStartSession(out IntPtr pSessionHandle, int dwSessionFlags, string strSessionKey);
+        static extern int RmStartSession(out IntPtr pSessionHandle, int dwSessionFlags, StringBuilder strSessionKey);
 
         [DllImport("rstrtmgr.dll")]
         static extern int RmEndSession(IntPtr pSessionHandle);
@@ -104,13 +105,9 @@ namespace GalvoTia.Spawner4Vista
         /// </summary>
         public static void InitializeRestartManager(string processName)
         {
-            Guid key = Guid.NewGuid();
+            // RmStartSession writes the new session's key, 32 characters, into this buffer.
+            StringBuilder sessionKey = new StringBuilder(33);
 
-            string sessionKey = key.ToString();
-
-
-            // Each run uses a new GUID as the session key, so sessions from separate runs never
-            // share a key.
             int res = RmStartSession(out _rmSession, 0, sessionKey);
             Logger.LogInfo(_className, "After RmStartSession res = {0}", res);
             if (res == 0)

@@ -3,6 +3,7 @@
  * Built into librstrtmgr.so next to Spawner4Vista.exe. A session records each registered app's
  * pid, command line (/proc/<pid>/cmdline) and folder (/proc/<pid>/cwd); RmShutdown kills them and
  * RmRestart starts them again, detached, with the same command line in the same folder.
+ * RmStartSession writes a random session key.
  * Strings arrive as UTF-8 (CharSet.Auto under Mono); files and services are ignored.
  */
 #include <fcntl.h>
@@ -41,8 +42,19 @@ typedef struct
     app *apps;
 } session;
 
-int RmStartSession(session **pSessionHandle, int dwSessionFlags, const char *strSessionKey)
+/* Writes a new random key of 32 hex digits (and a NUL) into strSessionKey. */
+int RmStartSession(session **pSessionHandle, int dwSessionFlags, char *strSessionKey)
 {
+    unsigned char bytes[16];
+    int fd = open("/dev/urandom", O_RDONLY);
+    if (fd < 0)
+        return 1;
+    ssize_t len = read(fd, bytes, sizeof(bytes));
+    close(fd);
+    if (len != sizeof(bytes))
+        return 1;
+    for (int i = 0; i < 16; i++)
+        sprintf(strSessionKey + 2 * i, "%02x", bytes[i]);
     *pSessionHandle = calloc(1, sizeof(session));
     return 0;
 }
