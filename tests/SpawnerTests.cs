@@ -34,7 +34,7 @@ namespace GalvoTia.Tests
             _marker = Path.Combine(_root, "started");
             _connectorName = "conn" + Guid.NewGuid().ToString("N").Substring(0, 8);
             Directory.CreateDirectory(_root);
-            File.WriteAllText(_script, "#!/bin/sh\necho started > \"" + _marker + "\"\n");
+            File.WriteAllText(_script, "#!/bin/sh\necho started >> \"" + _marker + "\"\n");
             File.Copy("/bin/sleep", Path.Combine(_root, _connectorName));
             Process.Start("chmod", "+x \"" + _script + "\" \"" + Path.Combine(_root, _connectorName) + "\"").WaitForExit();
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(SETTINGS_KEY))
@@ -81,12 +81,15 @@ namespace GalvoTia.Tests
             _connector = Process.Start(info);
         }
 
+        /// <summary>
+        /// The program is started once, though ticks (every 100 ms) go on until Main sees its flag.
+        /// </summary>
         [Test]
         public void Spawner4XPStartsProgramWhenProcessHasEnded()
         {
-            ProgramRunner.Run("Spawner4XP.exe", "\"" + _script + "\" " + EndedPid());
+            ProgramRunner.Run("Spawner4XP.exe", "\"" + _script + "\" " + EndedPid() + " 100");
 
-            Assert.IsTrue(File.Exists(_marker));
+            Assert.AreEqual(new string[] { "started" }, File.ReadAllLines(_marker));
             Assert.IsTrue(File.Exists(Path.Combine(_logs, "Spawner4XP.log")));
         }
 
@@ -119,14 +122,16 @@ namespace GalvoTia.Tests
         }
 
         /// <summary>
-        /// Until the max wait has passed, a live process is left running and the program is not started.
+        /// Until the max wait has passed, a live process is left running and the program is not started;
+        /// Spawner4Vista is given the live process's name to restart (Spawner4XP ignores it).
         /// </summary>
-        [Test]
-        public void Spawner4XPLeavesLiveProcessWithinMaxWait()
+        [TestCase("Spawner4XP.exe")]
+        [TestCase("Spawner4Vista.exe")]
+        public void SpawnerLeavesLiveProcessWithinMaxWait(string exeName)
         {
             StartConnector();
 
-            using (Process spawner = ProgramRunner.Start("Spawner4XP.exe", "\"" + _script + "\" " + _connector.Id + " 100 1"))
+            using (Process spawner = ProgramRunner.Start(exeName, "\"" + _script + "\" " + _connector.Id + " 100 1 " + _connectorName))
             {
                 Thread.Sleep(1500);
                 spawner.Kill();
@@ -136,12 +141,15 @@ namespace GalvoTia.Tests
             Assert.IsFalse(File.Exists(_marker));
         }
 
+        /// <summary>
+        /// The program is started once, though ticks (every 100 ms) go on until Main sees its flag.
+        /// </summary>
         [Test]
         public void Spawner4VistaStartsProgramWhenProcessHasEnded()
         {
-            ProgramRunner.Run("Spawner4Vista.exe", "\"" + _script + "\" " + EndedPid());
+            ProgramRunner.Run("Spawner4Vista.exe", "\"" + _script + "\" " + EndedPid() + " 100");
 
-            Assert.IsTrue(File.Exists(_marker));
+            Assert.AreEqual(new string[] { "started" }, File.ReadAllLines(_marker));
             Assert.IsTrue(File.Exists(Path.Combine(_logs, "Spawner4Vista.log")));
         }
 

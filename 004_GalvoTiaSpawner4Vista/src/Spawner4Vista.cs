@@ -178,6 +178,10 @@ namespace GalvoTia.Spawner4Vista
         {
             try
             {
+                // The timer keeps firing until Main sees the flag, so a tick after the job is done
+                // does nothing.
+                if (!_running)
+                    return;
                 // Once the watched PID is gone the executable starts and the loop is told to stop,
                 // but the elapsed-time check below still runs in this same tick.
                 if (!ProcessUtils.IsProcessRunningByPID(_pid))

@@ -59,6 +59,10 @@ namespace GalvoTia.Spawner4XP
         {
             try
             {
+                // The timer keeps firing until Main sees the flag, so a tick after the job is done
+                // does nothing.
+                if (!_running)
+                    return;
                 if (!ProcessUtils.IsProcessRunningByPID(_pid))
                 {
                     Logger.LogInfo(_className, "Starting the connector!");
