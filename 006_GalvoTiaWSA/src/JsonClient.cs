@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Web.Services.Protocols;
 using Jayrock.Json;
 using GalvoTia.Utilities.Communication;
@@ -133,7 +134,7 @@ namespace GalvoTia.WSA
 
         internal JsonObject get_availability_for_user(string nickName, string userIP, string clientVersion)
         {
-            var ufbUrl = string.Format(CurrentLocalMachineSettings.Instance.LocalMachineSettings.UFBServerURL + "/v0/isbusy?nick={0}&user_ip={1}&client_version={2}", nickName, userIP, clientVersion);
+            var ufbUrl = string.Format(CurrentLocalMachineSettings.Instance.LocalMachineSettings.UFBServerURL + "/v0/isbusy?nick={0}&user_ip={1}&client_version={2}", WebUtility.UrlEncode(nickName), WebUtility.UrlEncode(userIP), WebUtility.UrlEncode(clientVersion));
             // Passing null for the params array makes args null. Together with the null method,
             // this makes Invoke issue a GET and return the whole response object, so status is
             // checked here.
@@ -170,9 +171,9 @@ namespace GalvoTia.WSA
 
         private object Invoke(string customUrl, bool securedSession, string method, string resultKey, string errorKey, string errorMessageKey, params object[] args)
         {
-            // The flag selects the scheme. The whole URL, path and query included, is lowercased
-            // before the swap.
-            customUrl = securedSession ? customUrl.ToLower().Replace("http://", "https://") : customUrl.ToLower().Replace("https://", "http://");
+            // The flag selects the scheme. The scheme is matched in any case; the path and query
+            // keep theirs.
+            customUrl = securedSession ? Regex.Replace(customUrl, "http://", "https://", RegexOptions.IgnoreCase) : Regex.Replace(customUrl, "https://", "http://", RegexOptions.IgnoreCase);
             WebRequest request;
             // A GET is used only when both method and args are null. Any other call sends a POST
             // with a JSON body.

@@ -157,7 +157,7 @@ namespace GalvoTia.WSA
 		/// </summary>
 		protected internal static void GetAttendeesInfoAndCalendarId (	JsonArray attendeesArray,
 																																		TimeSlotsCollection times,
-																																		ITimeSlot confirmedTimeSlot, 
+																																		ref ITimeSlot confirmedTimeSlot, 
 																																		out MeetingContact organizer,
 																																		out MeetingContactsCollection requiredAttendees,
 																																		string[] currentUserEmails,
@@ -188,7 +188,7 @@ namespace GalvoTia.WSA
 								// The confirmed slot is replaced with this user's own slot object,
 								// so it carries the user's status. The break only leaves the inner
 								// loop over current-user emails.
-								if (times.Contains(confirmedTimeSlot))
+								if (user.MeetingTimeSlotsCollection != null && times.Contains(confirmedTimeSlot))
 								{
 									confirmedTimeSlot = user.MeetingTimeSlotsCollection.Get(confirmedTimeSlot);
 									// assumes that the meeting is on it's own calendar and not on another one
@@ -243,9 +243,9 @@ namespace GalvoTia.WSA
 			string description = (details.Contains(WSAMeetingUtils.DESCRIPTION)) ? details[WSAMeetingUtils.DESCRIPTION] as string : string.Empty;
 			string link = (details.Contains(WSAMeetingUtils.FQLINK)) ? details[WSAMeetingUtils.FQLINK] as string : string.Empty;
 			eMeetingStatus status = (details.Contains(WSAMeetingUtils.STATUS)) ? WSAMeetingUtils.MeetingStatusFromServerString(details[WSAMeetingUtils.STATUS] as string) : default(eMeetingStatus);
-			// Times may be null here if the key is absent, and the attendee parsing later relies
-			// on this collection.
-			TimeSlotsCollection meetTimesColl = (details.Contains(WSAMeetingUtils.TIMES)) ? WSAUtils.GetMeetingTimesFromServerDetails(details[WSAMeetingUtils.TIMES] as JsonArray) : null; // it is imperative that calendarId is known, else default will be used
+			// Times are empty if the key is absent, since the attendee parsing later relies on this
+			// collection.
+			TimeSlotsCollection meetTimesColl = (details.Contains(WSAMeetingUtils.TIMES)) ? WSAUtils.GetMeetingTimesFromServerDetails(details[WSAMeetingUtils.TIMES] as JsonArray) : new TimeSlotsCollection(); // it is imperative that calendarId is known, else default will be used
 			string calendarId;
 			
 			Location loc = (details.Contains(WSAMeetingUtils.LOCATION)) ? WSAUtils.GetLocationFromServerDetails(details[WSAMeetingUtils.LOCATION] as JsonObject) : null;
@@ -268,7 +268,7 @@ namespace GalvoTia.WSA
 						confTS = new TimeSlot(confirmTime, new TimeSpan(0, duration, 0));
 					}
 					// get the meeting attendees
-					GetAttendeesInfoAndCalendarId(attendees, meetTimesColl, confTS, out orgr, out atts, currentUserEmails, out optAtts, out calendarId);
+					GetAttendeesInfoAndCalendarId(attendees, meetTimesColl, ref confTS, out orgr, out atts, currentUserEmails, out optAtts, out calendarId);
 					// create the actuial meeting object
 					m = new ServerMeeting(meetingId, orgr);
 					m.Creation = creationTime;

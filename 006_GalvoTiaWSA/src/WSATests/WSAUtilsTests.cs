@@ -58,8 +58,9 @@ namespace GalvoTia.WSA.WSATests
             Assert.AreEqual(new TimeSlot(new UTCDateTime(2010, 3, 4, 15, 0, 0, 0), TimeSpan.FromMinutes(60)), meeting.ConfirmedTimeSlot);
             Assert.AreEqual(new TimeSlot[] { new TimeSlot(new UTCDateTime(2010, 3, 4, 15, 0, 0, 0), TimeSpan.FromMinutes(60)),
                                              new TimeSlot(new UTCDateTime(2010, 3, 5, 15, 0, 0, 0), TimeSpan.FromMinutes(60)) }, meeting.TimeSlots);
-            // The current user's attendee entry gives the calendar id.
+            // The current user's attendee entry gives the calendar id, and the confirmed slot the user's status.
             Assert.AreEqual("cal-bob", meeting.CalendarId);
+            Assert.AreEqual(eMeetingTimeSlotStatus.Available, ((MeetingTimeSlot) meeting.ConfirmedTimeSlot).Status);
             Assert.AreEqual("Room 1", meeting.Location.Name);
             Assert.AreEqual("Haifa", meeting.Location.City);
 
@@ -77,6 +78,25 @@ namespace GalvoTia.WSA.WSATests
             Assert.AreEqual(new eMeetingTimeSlotStatus[] { eMeetingTimeSlotStatus.Tentative, eMeetingTimeSlotStatus.Unknown }, Statuses(ann));
             // Bob's and Ann's first slots have the same time but not the same status.
             Assert.AreNotEqual(First(bob.MeetingTimeSlotsCollection), First(ann.MeetingTimeSlotsCollection));
+        }
+
+        /// <summary>
+        /// The current user attends both meetings: the first has no times, the second gives no
+        /// availability for the user. Neither is dropped.
+        /// </summary>
+        [Test]
+        public void GetMeetingsInfoFromServerDetailsWithoutTimesOrAvailability()
+        {
+            JsonObject reply = new JsonObject();
+            reply.Import(new JsonTextReader(new StringReader(@"{'meetings': [
+                {'meetingid': 'm3', 'attendees': [{'email': 'bob@example.com', 'attendee': 'r', 'availability': [['201003041500', 'v']]}]},
+                {'meetingid': 'm4', 'duration': 60, 'confirmedtime': '201003041500', 'times': [['201003041500', 60]],
+                 'attendees': [{'email': 'bob@example.com', 'attendee': 'r'}]}]}".Replace('\'', '"'))));
+            ArrayList removedMeetingIds;
+            IServerMeetingsCollection meetings = WSAMeetingUtils.GetMeetingsInfoFromServerDetails(
+                reply["meetings"] as JsonArray, new string[] { "bob@example.com" }, out removedMeetingIds);
+
+            Assert.AreEqual(new string[] { "m3", "m4" }, Array.ConvertAll(meetings.ToArray(), delegate(object m) { return ((ServerMeeting) m).Id; }));
         }
 
         [Test]

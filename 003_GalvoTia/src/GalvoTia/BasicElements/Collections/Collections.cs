@@ -33,11 +33,13 @@ namespace GalvoTia.BasicElements.Collections
         }
 
         /// <summary>
-        /// The slot with the same start and duration, or null.
+        /// The slot with the same start and duration, or null; a meeting time slot given is looked
+        /// up by its time alone.
         /// </summary>
         public MeetingTimeSlot Get(ITimeSlot timeSlot)
         {
-            int index = List.IndexOf(timeSlot);
+            TimeSlot time = (TimeSlot) timeSlot;
+            int index = List.IndexOf(new TimeSlot(time.Start, time.Duration));
             return index < 0 ? null : (MeetingTimeSlot) List[index];
         }
     }
