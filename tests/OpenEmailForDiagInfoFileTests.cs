@@ -16,7 +16,7 @@ namespace GalvoTia.Tests
         public void OpensMailToSupportNamingTheFile()
         {
             string url = ProgramRunner.Run("OpenEmailForDiagInfoFile.exe", "GalvoTia_Diagnostics_Info.zip");
-            StringAssert.StartsWith("mailto:support@vendor.example?subject=GalvoTia Diagnostics Information&body=", url);
+            StringAssert.StartsWith("mailto:support@vendor.example?subject=GalvoTia%20Diagnostics%20Information&body=", url);
             StringAssert.Contains("GalvoTia_Diagnostics_Info.zip", url);
         }
 

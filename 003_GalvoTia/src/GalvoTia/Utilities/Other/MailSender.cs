@@ -37,8 +37,8 @@ namespace GalvoTia.Utilities.Other
         // recipient, and opens the new mail window.
         public void ShowNewEMail(string to, string subject, string body)
         {
-            // Only a line feed is replaced; the subject, address and other body text go into the
-            // link as they stand.
+            // The subject and body are percent-encoded, each line feed doubled; the address goes
+            // into the link as it stands.
             string url;
 
             // An empty value name reads the default value of the key, the command line of the
@@ -51,12 +51,12 @@ namespace GalvoTia.Utilities.Other
                 && (o as string).ToLower().IndexOf("eudora.exe") > -1)
             {
                 // Eudora - do not decode UTF-8 characters.
-                url = "mailto:" + to + "?body=" + body.Replace("\n","%0A%0A");
+                url = "mailto:" + to + "?body=" + Uri.EscapeDataString(body).Replace("%0A","%0A%0A");
             }
             else
             {
                 // ALL OTHER EMAIL CLIENTS!
-                url = "mailto:" + to + "?subject="+subject+"&body=" + body.Replace("\n","%0A%0A");
+                url = "mailto:" + to + "?subject="+Uri.EscapeDataString(subject)+"&body=" + Uri.EscapeDataString(body).Replace("%0A","%0A%0A");
             }
 
             // The link is passed through rundll32 to the shell's protocol handler, so the default

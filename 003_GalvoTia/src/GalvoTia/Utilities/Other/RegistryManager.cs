@@ -83,6 +83,7 @@ namespace GalvoTia.Utilities.Other
                     // missing key still gives null.
                     result = rk.GetValue(keyName, defaultValue);
                 }
+                rk.Close();
             }
             catch
             {
@@ -103,6 +104,7 @@ namespace GalvoTia.Utilities.Other
                 // Failures, such as no write access, are swallowed; callers cannot tell whether
                 // the value was stored.
                 rk.SetValue(keyName, val);
+                rk.Close();
 			}
 			catch
 			{
