@@ -20,7 +20,7 @@ namespace GalvoTia.InfoTool.Collecters
         private const string REG_PATH_SOFTWARE_MICROSOFT_INTERNETEXPLORER = "SOFTWARE\\Microsoft\\Internet Explorer";
         private const string REG_PATH_SOFTWARE_MOZILLA_MOZILLAFIREFOX = "SOFTWARE\\Mozilla\\Mozilla Firefox";
         private const string REG_KEY_INTERNETEXPLORER_VERSION = "Version";
-        private const string REG_KEY_MUZILLAFIREFOX_VERSION = "CurrentVersion";
+        private const string REG_KEY_MOZILLAFIREFOX_VERSION = "CurrentVersion";
 
         #endregion
 
@@ -72,7 +72,7 @@ namespace GalvoTia.InfoTool.Collecters
 
             // Only the local machine hive is read, so a per-user Firefox install shows as not
             // installed.
-            object firefoxVersion = RegistryManager.Instance.GetValue(RegistryManager.eCategory.LocalMachine, REG_PATH_SOFTWARE_MOZILLA_MOZILLAFIREFOX, REG_KEY_MUZILLAFIREFOX_VERSION);
+            object firefoxVersion = RegistryManager.Instance.GetValue(RegistryManager.eCategory.LocalMachine, REG_PATH_SOFTWARE_MOZILLA_MOZILLAFIREFOX, REG_KEY_MOZILLAFIREFOX_VERSION);
             WriteLine("FireFox Version: " + ((firefoxVersion != null) ? firefoxVersion.ToString() : "Not installed."));
         }
 

@@ -1,3 +1,5 @@
+using GalvoTia.Utilities.Other;
+
 namespace GalvoTia.InfoTool.Collecters
 {
     /// <summary>
@@ -38,11 +40,11 @@ namespace GalvoTia.InfoTool.Collecters
         {
             WriteLine("From local machine:");
             WriteLine();
-            Collect(HKEY_LOCAL_MACHINE, "Software\\GalvoTia\\");
+            Collect(HKEY_LOCAL_MACHINE, RegistryManager.REGISTRY_PATH_SOFTWARE_GALVOTIA);
             WriteLine();
             WriteLine("From current user:");
             WriteLine();
-            Collect(HKEY_CURRENT_USER, "Software\\GalvoTia\\");
+            Collect(HKEY_CURRENT_USER, RegistryManager.REGISTRY_PATH_SOFTWARE_GALVOTIA);
             WriteLine();
             WriteLine("Add-in Classes\\CLSID:");
             WriteLine();

@@ -44,7 +44,7 @@ namespace GalvoTia.InfoTool.Collecters
         #region Internal
         internal override void Collect()
         {
-            string assemblyPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
+            string assemblyPath = Assembly.GetExecutingAssembly().Location;
             string fullDriveName = System.IO.Path.GetPathRoot(assemblyPath); // wil return somthing like: C:\\
             // Drops the trailing backslash, as in "C:\" to "C:", because the WMI DeviceID has no
             // backslash.

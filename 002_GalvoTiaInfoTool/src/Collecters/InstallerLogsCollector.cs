@@ -39,10 +39,10 @@ namespace GalvoTia.InfoTool.Collecters
 
         internal override void Collect()
         {
-            string configSourcePath = CurrentLocalMachineSettings.Instance.LocalMachineSettings.BinPath;
-            string configTargetPath = Path.Combine(TargetDirectory.ToString(), "InstallerLogs");
+            string logSourcePath = CurrentLocalMachineSettings.Instance.LocalMachineSettings.BinPath;
+            string logTargetPath = Path.Combine(TargetDirectory.ToString(), "InstallerLogs");
 
-            Collect(configSourcePath, configTargetPath, ".txt");
+            Collect(logSourcePath, logTargetPath, ".txt");
         }
         #endregion
         #endregion

@@ -1,3 +1,5 @@
+using GalvoTia.Utilities.Other;
+
 namespace GalvoTia.InfoTool.Collecters
 {
     /// <summary>
@@ -38,7 +40,7 @@ namespace GalvoTia.InfoTool.Collecters
             WriteLine("From Classes Root:");
             WriteLine();
             // The trailing backslash only shows up in the printed paths.
-            Collect(HKEY_CLASSES_ROOT, "CLSID\\{0006F03A-0000-0000-C000-000000000046}\\");
+            Collect(HKEY_CLASSES_ROOT, RegistryManager.REGISTRY_PATH_OL_CLSID);
             WriteLine();
         }
 

@@ -48,7 +48,7 @@ namespace GalvoTia.InfoTool.Collecters
         {
             // Uses the "Path" value, the folder, not the default value that holds the full exe
             // path.
-            string outlookPath = RegistryManager.Instance.GetValue(RegistryManager.eCategory.LocalMachine, "Software\\Microsoft\\Windows\\CurrentVersion\\App Paths\\OUTLOOK.EXE", "Path") as string;
+            string outlookPath = RegistryManager.Instance.GetValue(RegistryManager.eCategory.LocalMachine, RegistryManager.REGISTRY_PATH_SOFTWARE_MICROSOFT_WINDOWS_CURRENTVERSION_APPPATHS_OUTLOOKdotEXE, "Path") as string;
 
             // A missing or blank value stops here with a note and reads no version.
             if ((outlookPath == null) || (outlookPath.Trim().Equals(String.Empty)))

@@ -49,12 +49,12 @@ namespace GalvoTia.InfoTool.Collecters
 
         internal override void Collect()
         {
-            string configSourcePath = CurrentLocalMachineSettings.Instance.LocalMachineSettings.BinPath;
-            string configTargetPath = Path.Combine(TargetDirectory.ToString(), "RedemptionLogs");
+            string logSourcePath = CurrentLocalMachineSettings.Instance.LocalMachineSettings.BinPath;
+            string logTargetPath = Path.Combine(TargetDirectory.ToString(), "RedemptionLogs");
 
             // Shares its source folder with the config and installer log collectors, each
             // filtering on a different extension.
-            Collect(configSourcePath, configTargetPath, ".log");
+            Collect(logSourcePath, logTargetPath, ".log");
         }
 
         #endregion

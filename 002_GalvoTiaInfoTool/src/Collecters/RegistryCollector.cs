@@ -78,9 +78,9 @@ namespace GalvoTia.InfoTool.Collecters
             }
 
             // Write values
-            foreach (string value_loc in registryKey.GetValueNames())
+            foreach (string valueName in registryKey.GetValueNames())
             {
-                WriteLine(Path.Combine(registryKeyPath, value_loc) + ": " + registryKey.GetValue(value_loc));
+                WriteLine(Path.Combine(registryKeyPath, valueName) + ": " + registryKey.GetValue(valueName));
             }
 
             // Go over sub keys
