@@ -73,14 +73,12 @@ namespace GalvoTia.WSA
         internal string get_API_version()
         {
             // The false flag sends the request over plain http.
-            var ret = Invoke(Url, false, "get_API_version", TBS_RESULT_KEY, TBS_ERROR_KEY, TBS_ERROR_MESSAGE_KEY) as string;
-            return ret;
+            return Invoke(Url, false, "get_API_version", TBS_RESULT_KEY, TBS_ERROR_KEY, TBS_ERROR_MESSAGE_KEY) as string;
         }
 
         internal JsonArray login_5(string browserIP, string email_or_userID, string pwdSha, string clientVer)
         {
-            var ret = Invoke(Url, true, "login_5", TBS_RESULT_KEY, TBS_ERROR_KEY, TBS_ERROR_MESSAGE_KEY, browserIP, email_or_userID, pwdSha, clientVer) as JsonArray;
-            return ret;
+            return Invoke(Url, true, "login_5", TBS_RESULT_KEY, TBS_ERROR_KEY, TBS_ERROR_MESSAGE_KEY, browserIP, email_or_userID, pwdSha, clientVer) as JsonArray;
         }
 
         internal void logout(string sessionID)
@@ -90,46 +88,39 @@ namespace GalvoTia.WSA
 
         internal JsonObject meeting_get_info_3(string sessionID, string meetingID, int changeCount, int getInfoMask)
         {
-            var ret = Invoke(Url, true, "meeting_get_info_3", TBS_RESULT_KEY, TBS_ERROR_KEY, TBS_ERROR_MESSAGE_KEY, sessionID, meetingID, changeCount, getInfoMask) as JsonObject;
-            return ret;
+            return Invoke(Url, true, "meeting_get_info_3", TBS_RESULT_KEY, TBS_ERROR_KEY, TBS_ERROR_MESSAGE_KEY, sessionID, meetingID, changeCount, getInfoMask) as JsonObject;
         }
 
         internal JsonNumber verify_session_id(string sessionID, string email_or_userID)
         {
             // Direct cast: a result that is not a number throws InvalidCastException. The other
             // methods use "as" and return null instead.
-            var ret = (JsonNumber) Invoke(Url, true, "verify_session_id", TBS_RESULT_KEY, TBS_ERROR_KEY, TBS_ERROR_MESSAGE_KEY, sessionID, email_or_userID);
-            return ret;
+            return (JsonNumber) Invoke(Url, true, "verify_session_id", TBS_RESULT_KEY, TBS_ERROR_KEY, TBS_ERROR_MESSAGE_KEY, sessionID, email_or_userID);
         }
 
         internal string log_addin_uninstall(string user_IP, string userID, string addin_version, string reason, string feedback)
         {
-            var ret = Invoke(Url, false, "log_addin_uninstall", TBS_RESULT_KEY, TBS_ERROR_KEY, TBS_ERROR_MESSAGE_KEY, user_IP, userID, addin_version, reason, feedback) as string;
-            return ret;
+            return Invoke(Url, false, "log_addin_uninstall", TBS_RESULT_KEY, TBS_ERROR_KEY, TBS_ERROR_MESSAGE_KEY, user_IP, userID, addin_version, reason, feedback) as string;
         }
 
         internal JsonObject get_changed_meetings(string sessionID, string sinceBookmark, int infoMask)
         {
-            var ret = Invoke(Url, true, "get_changed_meetings", TBS_RESULT_KEY, TBS_ERROR_KEY, TBS_ERROR_MESSAGE_KEY, sessionID, sinceBookmark, infoMask) as JsonObject;
-            return ret;
+            return Invoke(Url, true, "get_changed_meetings", TBS_RESULT_KEY, TBS_ERROR_KEY, TBS_ERROR_MESSAGE_KEY, sessionID, sinceBookmark, infoMask) as JsonObject;
         }
 
         internal string times_statuses_modify_3(string sessionID, string meetingID, string attendee, object time_status_pairs, bool getStatus)
         {
-            var ret = Invoke(Url, true, "times_statuses_modify_3", TBS_RESULT_KEY, TBS_ERROR_KEY, TBS_ERROR_MESSAGE_KEY, sessionID, meetingID, attendee, time_status_pairs, getStatus) as string;
-            return ret;
+            return Invoke(Url, true, "times_statuses_modify_3", TBS_RESULT_KEY, TBS_ERROR_KEY, TBS_ERROR_MESSAGE_KEY, sessionID, meetingID, attendee, time_status_pairs, getStatus) as string;
         }
 
         internal JsonArray ufb_publish_get_info_2(string sessionID)
         {
-            var ret = Invoke(Url, true, "ufb_publish_get_info_2", TBS_RESULT_KEY, TBS_ERROR_KEY, TBS_ERROR_MESSAGE_KEY, sessionID) as JsonArray;
-            return ret;
+            return Invoke(Url, true, "ufb_publish_get_info_2", TBS_RESULT_KEY, TBS_ERROR_KEY, TBS_ERROR_MESSAGE_KEY, sessionID) as JsonArray;
         }
 
         internal JsonArray user_get_info(string sessionID, string email_or_userID)
         {
-            var ret = Invoke(Url, true, "user_get_info", TBS_RESULT_KEY, TBS_ERROR_KEY, TBS_ERROR_MESSAGE_KEY, sessionID, email_or_userID) as JsonArray;
-            return ret;
+            return Invoke(Url, true, "user_get_info", TBS_RESULT_KEY, TBS_ERROR_KEY, TBS_ERROR_MESSAGE_KEY, sessionID, email_or_userID) as JsonArray;
         }
 
         internal JsonObject get_availability_for_user(string nickName, string userIP, string clientVersion)
@@ -163,10 +154,9 @@ namespace GalvoTia.WSA
                             throw new GeneralServerException(int.Parse(result), message);
                     }
                 }
-                // -456 is a local code for a response missing the expected fields.
-                throw new GeneralServerException(-456, "Invalid return value from UFB server. result is missing");
+                throw new GeneralServerException((int)UfbErrorCodes.WscFault, "Invalid return value from UFB server. result is missing");
             }
-            throw new GeneralServerException(-456, "Invalid return value from UFB server. status is missing");
+            throw new GeneralServerException((int)UfbErrorCodes.WscFault, "Invalid return value from UFB server. status is missing");
         }
 
         private object Invoke(string customUrl, bool securedSession, string method, string resultKey, string errorKey, string errorMessageKey, params object[] args)
@@ -188,13 +178,13 @@ namespace GalvoTia.WSA
                 {
                     using (var writer = new StreamWriter(dataStream))
                     {
-                        var myObj = new JsonObject();
+                        var body = new JsonObject();
                         if (null != method)
-                            myObj["f"] = method;
+                            body["f"] = method;
                         if (null != args)
-                            myObj["p"] = args;
+                            body["p"] = args;
                         // Example body: logout("abc") writes {"f":"logout","p":["abc"]}.
-                        myObj.Export(new JsonTextWriter(writer));
+                        body.Export(new JsonTextWriter(writer));
                     }
                 }
             }
@@ -237,15 +227,12 @@ namespace GalvoTia.WSA
             const string ERROR_DISPLAY_FORMAT = "answer: {0}";
             try
             {
-                var errObj = answer[errorKey];
-                var zapErr = (JsonNumber) errObj;
-                var msgObj = answer[errorMessageKey];
-                var errorMesage = msgObj as string;
-                var result = zapErr.ToInt32();
-                if (null == errorMesage)
-                    errorMesage = "No additional details";
+                var errorCode = (JsonNumber) answer[errorKey];
+                var errorMessage = answer[errorMessageKey] as string;
+                if (null == errorMessage)
+                    errorMessage = "No additional details";
 
-                throw new GeneralServerException(result, errorMesage);
+                throw new GeneralServerException(errorCode.ToInt32(), errorMessage);
             } catch (Exception e)
             {
                 Logger.LogException(_className, eLogLevel.ERROR, e, ERROR_DISPLAY_FORMAT, answer);

@@ -168,15 +168,15 @@ namespace GalvoTia.WSA
                     // a shorter or null reply is a failed login.
                     if ((results != null) && (results.Length >= 4))
                     {
-                        string sessionType = results[2] as string;
+                        string sessionType = results[WSAUtils.USER_SESSION_ARRAY_INDEX] as string;
                         switch (sessionType)
                         {
                             // Type "a" is a normal session; "e" still returns the ids but then
                             // fails with EmailNotVerifiedException, and any other type is only
                             // logged.
-                            case "a":
+                            case WSAUtils.USER_SESSION_NORMAL:
                                 break;
-                            case "e":
+                            case WSAUtils.USER_SESSION_LIMITED:
                                 throwEmailNotVerifiedException = true;
                                 break;
                             default:
@@ -310,34 +310,30 @@ namespace GalvoTia.WSA
 
                 // An empty bookmark makes the server send every meeting; a full sync therefore
                 // just drops the saved bookmark before the request.
-                if (fullSync == true)
+                if (fullSync)
                 {
                     this._bookMark = string.Empty;
                 }
 
                 ArgumentValidatorNotNull.Validate(_className, this._sessionID);
 
-                // The mask 3035 is passed literally here and in every get_changed_meetings and
-                // meeting_get_info_3 call; the log label names it
-                // WSAMeetingUtils.BITMASK_REQUIRED_FOR_SYNC, so any change must be made at all
-                // call sites together.
-                Logger.LogInfo(_className, "Before get_changed_meetings_0. _bookMark: {0}, WSAMeetingUtils.BITMASK_REQUIRED_FOR_SYNC: {1}", this._bookMark, 3035);
+                Logger.LogInfo(_className, "Before get_changed_meetings_0. _bookMark: {0}, WSAMeetingUtils.BITMASK_REQUIRED_FOR_SYNC: {1}", this._bookMark, WSAMeetingUtils.BITMASK_REQUIRED_FOR_SYNC);
 
                 JsonObject detailsList = JsonClient.Instance.get_changed_meetings(this._sessionID, this._bookMark,
-                    3035);
+                    WSAMeetingUtils.BITMASK_REQUIRED_FOR_SYNC);
 
-                Logger.LogInfo(_className, "After get_changed_meetings_0. _bookMark: {0}, WSAMeetingUtils.BITMASK_REQUIRED_FOR_SYNC: {1}", this._bookMark, 3035);
+                Logger.LogInfo(_className, "After get_changed_meetings_0. _bookMark: {0}, WSAMeetingUtils.BITMASK_REQUIRED_FOR_SYNC: {1}", this._bookMark, WSAMeetingUtils.BITMASK_REQUIRED_FOR_SYNC);
 
                 Logger.LogFull(_className, "detailsList: {0}, detailsList.Length: {1}",
                     detailsList, (detailsList != null) ? detailsList.Count.ToString() : "NULL");
 
                 if (detailsList != null)
                 {
-                    if (!detailsList.Contains("replytype"))
+                    if (!detailsList.Contains(WSAMeetingUtils.REPLYTYPE))
                     {
-                        HandleUnexpectedValuesFromServer("get_changed_meetings_0", "replytype", null, "Key could not be found.");
+                        HandleUnexpectedValuesFromServer("get_changed_meetings_0", WSAMeetingUtils.REPLYTYPE, null, "Key could not be found.");
                     }
-                    else if ((detailsList["replytype"] as string).Equals("full"))
+                    else if ((detailsList[WSAMeetingUtils.REPLYTYPE] as string).Equals(WSAMeetingUtils.FULL))
                     {
                         isPartialSync = false;
                         Logger.LogInfo(_className, "In GetChangedMeetings - returning Full info.");
@@ -347,40 +343,40 @@ namespace GalvoTia.WSA
                         Logger.LogInfo(_className, "In GetChangedMeetings - returning Partial info.");
                     }
 
-                    if (!detailsList.Contains("meetings"))
+                    if (!detailsList.Contains(WSAMeetingUtils.MEETINGS))
                     {
-                        HandleUnexpectedValuesFromServer("get_changed_meetings_0", "meetings", null, "Key could not be found.");
+                        HandleUnexpectedValuesFromServer("get_changed_meetings_0", WSAMeetingUtils.MEETINGS, null, "Key could not be found.");
                     }
                     else
                     {
                         // removedMeetingIds is only set when the meetings key exists; otherwise it
                         // stays null and the caller must allow for that.
                         currentMeetings = WSAMeetingUtils.GetMeetingsInfoFromServerDetails(
-                            detailsList["meetings"] as JsonArray,
+                            detailsList[WSAMeetingUtils.MEETINGS] as JsonArray,
                             currentUserEmails, out removedMeetingIds);
                     }
 
-                    if (!detailsList.Contains("bookmark"))
+                    if (!detailsList.Contains(WSAMeetingUtils.BOOKMARK))
                     {
-                        HandleUnexpectedValuesFromServer("get_changed_meetings_0", "bookmark", null, "Key could not be found.");
+                        HandleUnexpectedValuesFromServer("get_changed_meetings_0", WSAMeetingUtils.BOOKMARK, null, "Key could not be found.");
                         this._bookMark = string.Empty;
                     }
                     else
                     {
-                        this._bookMark = detailsList["bookmark"] as string;
+                        this._bookMark = detailsList[WSAMeetingUtils.BOOKMARK] as string;
                         Logger.LogInfo(_className, "Bookmark = " + this._bookMark);
                     }
 
                     // firsttime is the server's earliest cached date; it moves the local sync
                     // window so IsTimeInSyncTimeRange matches what the server actually returned.
-                    if (!detailsList.Contains("firsttime"))
+                    if (!detailsList.Contains(WSAMeetingUtils.SYNCTIME))
                     {
-                        HandleUnexpectedValuesFromServer("get_changed_meetings_0", "firsttime", null, "Key could not be found.");
+                        HandleUnexpectedValuesFromServer("get_changed_meetings_0", WSAMeetingUtils.SYNCTIME, null, "Key could not be found.");
                     }
                     else
                     {
                         Logger.LogInfo(_className, "Checking if need to update syncDate");
-                        string serverUTCDateTime = detailsList["firsttime"] as string;
+                        string serverUTCDateTime = detailsList[WSAMeetingUtils.SYNCTIME] as string;
                         DateTime serverLocalTime = WSAUtils.GetServerUTCDateTime(serverUTCDateTime).ToLocal.Date;
 
                         // The settings write happens only when the date really changed, so
@@ -393,8 +389,7 @@ namespace GalvoTia.WSA
                             // Stores the window as whole days from now, truncated toward zero; a
                             // firsttime 30.5 days in the past gives -30, and the initial _syncDate
                             // adds that many days back to Now.
-                            int connectorCacheDaysInt = (serverLocalTime - DateTime.Now).Days;
-                            CurrentUserSettings.Instance.CurrentUserSettingsData.ConnectorCacheDays = connectorCacheDaysInt;
+                            CurrentUserSettings.Instance.CurrentUserSettingsData.ConnectorCacheDays = (serverLocalTime - DateTime.Now).Days;
                         }
                     }
                 }
@@ -448,7 +443,7 @@ namespace GalvoTia.WSA
                 ArgumentValidatorNotNull.Validate(_className, meetingID);
 
                 JsonObject detailsList = JsonClient.Instance.meeting_get_info_3(this._sessionID, meetingID, timeStamp,
-                    3035);
+                    WSAMeetingUtils.BITMASK_REQUIRED_FOR_SYNC);
 
                 // An empty reply means the cached timeStamp is still current, so null signals
                 // "unchanged" rather than "deleted".
@@ -498,7 +493,7 @@ namespace GalvoTia.WSA
                 if (userParticipationTimes != null && userParticipationTimes.Count != 0)
                 {
                     // convert to a server friendly format.
-                    object[] userTimesHash = WSAUtils.ConvertToServerTimeSlotFormat((MeetingTimeSlotsCollection)(userParticipationTimes));
+                    object[] userTimesHash = WSAUtils.ConvertToServerTimeSlotFormat((MeetingTimeSlotsCollection)userParticipationTimes);
 
                     JsonClient.Instance.times_statuses_modify_3(this._sessionID, meetingID, attendeeUserId, userTimesHash, true);
                 }
@@ -564,7 +559,7 @@ namespace GalvoTia.WSA
 
                 // A hit in the cache of up to 10 recently confirmed ids skips the server round
                 // trip.
-                if (_validSessionIds.Contains(sessionIdToCheck) == true)
+                if (_validSessionIds.Contains(sessionIdToCheck))
                 {
                     Logger.LogInfo(_className, "_validSessionIds contains session.");
                     return true;
@@ -627,18 +622,18 @@ namespace GalvoTia.WSA
                 string userName = CurrentUserSettings.Instance.CurrentUserSettingsData.ServerUserName;
                 try
                 {
-                    JsonArray lst = JsonClient.Instance.user_get_info(_sessionID, userName);
-                    for (int i = 0; i < lst.Length; i++)
+                    JsonArray userInfo = JsonClient.Instance.user_get_info(_sessionID, userName);
+                    for (int i = 0; i < userInfo.Length; i++)
                     {
-                        JsonArray list = lst[i] as JsonArray;
-                        string key = list[0] as string;
+                        JsonArray entry = userInfo[i] as JsonArray;
+                        string key = entry[0] as string;
                         // Keys are compared after trimming and lower-casing, so server spelling
                         // case does not matter; if a key repeats, the last one wins.
                         key = (key != null) ? key.Trim().ToLower() : null;
                         switch (key)
                         {
                             case "mytimeurl":
-                                ret = list[1] as string;
+                                ret = entry[1] as string;
                                 break;
                             default:
                                 break;
@@ -673,7 +668,7 @@ namespace GalvoTia.WSA
                         ret = true;
                     }
                     // The result is cached in the registry on every read, whether true or false.
-                    RegistryManager.Instance.SetValue(RegistryManager.eCategory.CurrentUser, "Software\\GalvoTia\\",
+                    RegistryManager.Instance.SetValue(RegistryManager.eCategory.CurrentUser, RegistryManager.REGISTRY_PATH_SOFTWARE_GALVOTIA,
                         "is_sharing_enabled", ret);
                     return ret;
                 }
@@ -696,16 +691,16 @@ namespace GalvoTia.WSA
                 string ret = null;
                 try
                 {
-                    JsonArray lst = JsonClient.Instance.user_get_info(_sessionID, userName);
-                    for (int i = 0; i < lst.Length; i++)
+                    JsonArray userInfo = JsonClient.Instance.user_get_info(_sessionID, userName);
+                    for (int i = 0; i < userInfo.Length; i++)
                     {
-                        JsonArray list = lst[i] as JsonArray;
-                        string key = list[0] as string;
+                        JsonArray entry = userInfo[i] as JsonArray;
+                        string key = entry[0] as string;
                         key = (key != null) ? key.Trim().ToLower() : null;
                         switch (key)
                         {
                             case "mytimeurl":
-                                ret = list[1] as string;
+                                ret = entry[1] as string;
                                 break;
                             default:
                                 break;
@@ -717,7 +712,7 @@ namespace GalvoTia.WSA
                         // A missing or empty URL leaves the last stored registry value untouched.
                         if ((ret != null) && (!ret.Equals(String.Empty)))
                         {
-                            RegistryManager.Instance.SetValue(RegistryManager.eCategory.CurrentUser, "Software\\GalvoTia\\",
+                            RegistryManager.Instance.SetValue(RegistryManager.eCategory.CurrentUser, RegistryManager.REGISTRY_PATH_SOFTWARE_GALVOTIA,
                                 "my_link_url", ret);
                         }
                     }
@@ -746,24 +741,24 @@ namespace GalvoTia.WSA
                 string[] ret = null;
                 try
                 {
-                    JsonArray lst = JsonClient.Instance.user_get_info(_sessionID, userName);
-                    for (int i = 0; i < lst.Length; i++)
+                    JsonArray userInfo = JsonClient.Instance.user_get_info(_sessionID, userName);
+                    for (int i = 0; i < userInfo.Length; i++)
                     {
-                        JsonArray list = lst[i] as JsonArray;
-                        string key = list[0] as string;
+                        JsonArray entry = userInfo[i] as JsonArray;
+                        string key = entry[0] as string;
                         // Every entry's second element is read as an array here, so only
                         // emailaddresses is expected to hold one; the first element of each inner
                         // array is the address.
-                        JsonArray cList = list[1] as JsonArray;
+                        JsonArray addresses = entry[1] as JsonArray;
                         key = (key != null) ? key.Trim().ToLower() : null;
                         switch (key)
                         {
-                            case "emailaddresses":
-                                ret = new string[cList.Length];
-                                for (int j = 0; j < cList.Length; j++)
+                            case WSAMeetingUtils.EMAILADDRESSES:
+                                ret = new string[addresses.Length];
+                                for (int j = 0; j < addresses.Length; j++)
                                 {
-                                    JsonArray aList = cList[j] as JsonArray;
-                                    ret[j] = aList[0] as string;
+                                    JsonArray address = addresses[j] as JsonArray;
+                                    ret[j] = address[0] as string;
                                 }
                                 break;
                             default:
@@ -800,15 +795,15 @@ namespace GalvoTia.WSA
                 //Run on all meetings
                 JsonObject detailsList = JsonClient.Instance.get_changed_meetings(this._sessionID,
                     String.Empty,
-                    3035);
+                    WSAMeetingUtils.BITMASK_REQUIRED_FOR_SYNC);
 
                 if (detailsList != null)
                 {
-                    if (!detailsList.Contains("replytype"))
+                    if (!detailsList.Contains(WSAMeetingUtils.REPLYTYPE))
                     {
-                        HandleUnexpectedValuesFromServer("get_changed_meetings_0", "replytype", null, "Key could not be found.");
+                        HandleUnexpectedValuesFromServer("get_changed_meetings_0", WSAMeetingUtils.REPLYTYPE, null, "Key could not be found.");
                     }
-                    else if ((detailsList["replytype"] as string).Equals("full"))
+                    else if ((detailsList[WSAMeetingUtils.REPLYTYPE] as string).Equals(WSAMeetingUtils.FULL))
                     {
                         isPartialSync = false;
                         Logger.LogInfo(_className, "In GetChangedMeetings - returning Full info.");
@@ -818,25 +813,25 @@ namespace GalvoTia.WSA
                         Logger.LogInfo(_className, "In GetChangedMeetings - returning Partial info info.");
                     }
 
-                    if (!detailsList.Contains("meetings"))
+                    if (!detailsList.Contains(WSAMeetingUtils.MEETINGS))
                     {
-                        HandleUnexpectedValuesFromServer("get_changed_meetings_0", "meetings", null, "Key could not be found.");
+                        HandleUnexpectedValuesFromServer("get_changed_meetings_0", WSAMeetingUtils.MEETINGS, null, "Key could not be found.");
                     }
                     else
                     {
                         currentMeetings = WSAMeetingUtils.GetMeetingsInfoFromServerDetails(
-                            detailsList["meetings"] as JsonArray,
+                            detailsList[WSAMeetingUtils.MEETINGS] as JsonArray,
                             currentUserEmails, out removedMeetingIds);
                     }
 
-                    if (!detailsList.Contains("bookmark"))
+                    if (!detailsList.Contains(WSAMeetingUtils.BOOKMARK))
                     {
-                        HandleUnexpectedValuesFromServer("get_changed_meetings_0", "bookmark", null, "Key could not be found.");
+                        HandleUnexpectedValuesFromServer("get_changed_meetings_0", WSAMeetingUtils.BOOKMARK, null, "Key could not be found.");
                         this._bookMark = string.Empty;
                     }
                     else
                     {
-                        this._bookMark = detailsList["bookmark"] as string;
+                        this._bookMark = detailsList[WSAMeetingUtils.BOOKMARK] as string;
                     }
                 }
                 else
@@ -869,8 +864,7 @@ namespace GalvoTia.WSA
             {
                 Logger.LogInfo(_className, "LogUninstallQuestions called. userIP: {0}, userID: {1}, clientVersion: {2}, reason: {3}, feedback: {4}",
                     userIP, userID, clientVersion, reason, feedback);
-                string serverResponse = JsonClient.Instance.log_addin_uninstall(userIP, userID, clientVersion, reason, feedback);
-                return serverResponse;
+                return JsonClient.Instance.log_addin_uninstall(userIP, userID, clientVersion, reason, feedback);
             }
             catch (Exception e)
             {
@@ -918,8 +912,7 @@ namespace GalvoTia.WSA
             {
                 if (availabilityDetails.Contains(WSATokensDelimiters.RETURNED_FROM_SERVER_MINUTES_UNTIL_CHANGE))
                 {
-                    JsonNumber minutesUntilChangeJsonNum = (JsonNumber)availabilityDetails[WSATokensDelimiters.RETURNED_FROM_SERVER_MINUTES_UNTIL_CHANGE];
-                    minutesUntilChange = minutesUntilChangeJsonNum.ToInt32();
+                    minutesUntilChange = ((JsonNumber)availabilityDetails[WSATokensDelimiters.RETURNED_FROM_SERVER_MINUTES_UNTIL_CHANGE]).ToInt32();
                 }
             }
             catch (Exception e)

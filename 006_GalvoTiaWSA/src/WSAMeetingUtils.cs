@@ -41,7 +41,7 @@ namespace GalvoTia.WSA
 		protected internal const string TIMES = "times";
 		protected internal const string GROUPID = "groupid";
 		protected internal const string STATUS = "status";
-		protected internal const string CANCELlED = "cancelled";
+		protected internal const string CANCELLED = "cancelled";
 		protected internal const string PASSWORD = "password";
 		protected internal const string FQLINK = "fqlink";
 		protected internal const string CHANGECOUNT = "changecount";
@@ -101,7 +101,7 @@ namespace GalvoTia.WSA
 		/// </summary>
 		protected internal static WSAUtils.eUserAttendanceType GetContact(JsonObject details, TimeSlotsCollection times, out MeetingContact user, out string calendarId) 
 		{
-			WSAUtils.eUserAttendanceType res = (WSAUtils.eUserAttendanceType) ((details.Contains(WSAMeetingUtils.ATTENDEE)) ? (int)WSAUtils.TranslateAttendenceFromServerString(details[WSAMeetingUtils.ATTENDEE] as string) : (int)WSAUtils.eUserAttendanceType.Organizer);
+			WSAUtils.eUserAttendanceType res = (details.Contains(WSAMeetingUtils.ATTENDEE)) ? WSAUtils.TranslateAttendenceFromServerString(details[WSAMeetingUtils.ATTENDEE] as string) : WSAUtils.eUserAttendanceType.Organizer;
 			try 
 			{
 				MeetingTimeSlotsCollection timeSlotsCollection = null;
@@ -255,9 +255,7 @@ namespace GalvoTia.WSA
 			JsonArray attendees = (details.Contains(WSAMeetingUtils.ATTENDEES)) ? details[WSAMeetingUtils.ATTENDEES] as JsonArray : new JsonArray();
 			try 
 			{
-				// The cast to object makes this a reference null check rather than a string
-				// comparison.
-				if ( ((object)meetingId != null) && !meetingId.Trim().Equals(string.Empty) )
+				if ( (meetingId != null) && !meetingId.Trim().Equals(string.Empty) )
 				{
 					MeetingContact orgr;
 					MeetingContactsCollection atts, optAtts;

@@ -311,7 +311,7 @@ namespace GalvoTia.WSA
 				{
 					// Any value that is neither null, a string nor a JsonArray makes this cast
 					// yield null. The dereference then throws, and the catch returns null.
-					timeString = (timeStamp as JsonArray)[0] as string; ;
+					timeString = (timeStamp as JsonArray)[0] as string;
 				}
 
 				DateTime dateTimeServer = WSAUtils.ConvertServerTimeToDateTime(timeString);
@@ -421,11 +421,11 @@ namespace GalvoTia.WSA
 			{
 				// Each entry is a two-element array of [start string, status string], in the order
 				// the collection enumerates.
-				object[] zz = new object[2];
-				zz[0] = WSAUtils.UTCToServerString(ts.Start);
-				zz[1] = WSAMeetingUtils.GetStatusAsServerString(ts.Status);
+				object[] serverTimeSlot = new object[2];
+				serverTimeSlot[0] = WSAUtils.UTCToServerString(ts.Start);
+				serverTimeSlot[1] = WSAMeetingUtils.GetStatusAsServerString(ts.Status);
 
-				serverTimeSlotArray[i] = zz;
+				serverTimeSlotArray[i] = serverTimeSlot;
 				i++;
 			}
 			return serverTimeSlotArray;
@@ -492,7 +492,7 @@ namespace GalvoTia.WSA
 					if (!WSAUtils.UTCToServerString(UTCStart).Equals(WSAUtils.NULL_STRING))
 					{
 						string status = slotServerData[1] as string;
-						Interfaces.Items.eMeetingTimeSlotStatus ststus = MeetingTimeSlot.ConvertStatusFromServerString(status);
+						Interfaces.Items.eMeetingTimeSlotStatus slotStatus = MeetingTimeSlot.ConvertStatusFromServerString(status);
 
 						// Update the relevant time slot
 						string tempStartTime = WSAUtils.UTCToServerString(UTCStart);
@@ -503,7 +503,7 @@ namespace GalvoTia.WSA
 						{
 							if (WSAUtils.UTCToServerString(meetingSlot.Start).Equals(tempStartTime))
 							{
-								meetingSlot.Status = ststus;
+								meetingSlot.Status = slotStatus;
 								break;
 							}
 						}
@@ -535,9 +535,9 @@ namespace GalvoTia.WSA
 			// Year, month, day, hour and minute are zero-padded to 4+2+2+2+2 = 12 digits and
 			// seconds are dropped. Two starts that differ only in seconds therefore give the same
 			// string.
-			string destiniationFormatString = "{0,4:0000}{1,2:00}{2,2:00}{3,2:00}{4,2:00}";
+			string destinationFormatString = "{0,4:0000}{1,2:00}{2,2:00}{3,2:00}{4,2:00}";
 			string destinationDateFormat =
-				string.Format(destiniationFormatString, data.Year, data.Month, data.Day, data.Hour, data.Minute);
+				string.Format(destinationFormatString, data.Year, data.Month, data.Day, data.Hour, data.Minute);
 
 			return data.ToString(destinationDateFormat);
 		}
