@@ -31,10 +31,10 @@ namespace GalvoTia.WSA.WSATests
         public void TestFixtureSetUp()
         {
             wsa = TBWSAgent.Instance;
-            _shaPswd = GalvoTia.Utilities.Other.SecurityUtils.Sha1Encode(TEST_PSWD);
-            string sessionId, bookMark;
-            // The bookmark returned here is not used by any test.
-            wsa.Login(TEST_USER, _shaPswd, "0", out sessionId, out bookMark);
+            _shaPswd = SecurityUtils.Sha1Encode(TEST_PSWD);
+            string sessionId, userId;
+            // The user id returned here is not used by any test.
+            wsa.Login(TEST_USER, _shaPswd, "0", out sessionId, out userId);
             wsa.SessionId = sessionId;
         }
 
@@ -57,8 +57,8 @@ namespace GalvoTia.WSA.WSATests
         {
             wsa = TBWSAgent.Instance;
             string shaPswd = SecurityUtils.Sha1Encode("fakepassword");
-            string sessionId, bookMark;
-            wsa.Login("111@testdomain.example", shaPswd, "0", out sessionId, out bookMark);
+            string sessionId, userId;
+            wsa.Login("111@testdomain.example", shaPswd, "0", out sessionId, out userId);
             wsa.SessionId = sessionId;
         }
 
@@ -70,9 +70,9 @@ namespace GalvoTia.WSA.WSATests
         public void GetUpdatedMeetingWithBadId()
         {
             wsa = TBWSAgent.Instance;
-            string sessionId, bookMark;
+            string sessionId, userId;
             string _shaPswd = SecurityUtils.Sha1Encode("fakepassword");
-            wsa.Login("fakeuser@testdomain.example", _shaPswd, "0", out sessionId, out bookMark);
+            wsa.Login("fakeuser@testdomain.example", _shaPswd, "0", out sessionId, out userId);
             wsa.SessionId = sessionId;
             ServerMeeting serverMeeting;
             wsa.GetUpdatedMeeting(33, "sdfs", wsa.UserEmails, out serverMeeting);
@@ -148,9 +148,9 @@ namespace GalvoTia.WSA.WSATests
         public void TestZValidSessionId()
         {
             wsa.Logout();
-            string sessionId, bookMark;
+            string sessionId, userId;
             string _shaPswd = SecurityUtils.Sha1Encode(CurrentUserSettings.Instance.CurrentUserSettingsData.ServerPassword);
-            wsa.Login(CurrentUserSettings.Instance.CurrentUserSettingsData.ServerUserName, _shaPswd, "0", out sessionId, out bookMark);
+            wsa.Login(CurrentUserSettings.Instance.CurrentUserSettingsData.ServerUserName, _shaPswd, "0", out sessionId, out userId);
             wsa.SessionId = sessionId;
             Assert.IsTrue(wsa.IsSessionValid(sessionId));
         }
