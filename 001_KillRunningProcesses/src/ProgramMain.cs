@@ -71,7 +71,7 @@ namespace KillRunningProcesses
 				if (args.Length > 1)
 				{
 					StreamWriter aWriter = File.CreateText(args[1]);
-					aWriter.WriteLine("" + iResult);
+					aWriter.WriteLine(iResult);
 					aWriter.Close();
 				}
 			} // end finally

@@ -71,9 +71,9 @@ namespace GalvoTia.Spawner4Vista
             // keeps the default zero PID and start time.
             RM_UNIQUE_PROCESS[] processes = new RM_UNIQUE_PROCESS[1];
 
-            Process[] processes_by_name
+            Process[] processesByName
                 = Process.GetProcessesByName(name);
-            foreach (Process p in processes_by_name)
+            foreach (Process p in processesByName)
             {
                 // store the pid and StartTime for restart manager
                 RM_UNIQUE_PROCESS process = new RM_UNIQUE_PROCESS();
@@ -161,7 +161,7 @@ namespace GalvoTia.Spawner4Vista
                 _startTime = DateTime.Now;
                 // A due time of zero runs the first check at once, then every interval
                 // milliseconds; the timer keeps firing until the process exits.
-                _timer = new Timer(OnTimerEvent, null, 00, _interval);
+                _timer = new Timer(OnTimerEvent, null, 0, _interval);
                 // This loop only keeps the process alive; it exits within about a second after a
                 // tick clears the flag.
                 while (_running)

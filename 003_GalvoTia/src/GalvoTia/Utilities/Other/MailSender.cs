@@ -61,11 +61,11 @@ namespace GalvoTia.Utilities.Other
 
             // The link is passed through rundll32 to the shell's protocol handler, so the default
             // mail program opens it; Start returns without waiting for the mail window.
-            Process result = new Process ();
-            result.StartInfo.FileName = "rundll32.exe";
-            result.StartInfo.Arguments = "url.dll,FileProtocolHandler " + url;
-            result.StartInfo.UseShellExecute = true;
-            result.Start();
+            Process process = new Process ();
+            process.StartInfo.FileName = "rundll32.exe";
+            process.StartInfo.Arguments = "url.dll,FileProtocolHandler " + url;
+            process.StartInfo.UseShellExecute = true;
+            process.Start();
         }
 
         public static string GetDiagToolBody(string outputFileName)
